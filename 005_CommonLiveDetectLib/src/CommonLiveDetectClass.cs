@@ -76,6 +76,8 @@ namespace CommonLiveDetectLib
         [PreserveSig]
         [DispId(9)]
         public virtual extern string getProduct();
+
+        public virtual extern event _DCommonLiveDetectEvents_LiveDetectStatusEventEventHandler LiveDetectStatusEvent;
     }
 
     /// <summary>

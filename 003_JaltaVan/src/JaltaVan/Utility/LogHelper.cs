@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
+using log4net;
 namespace JaltaVan.Utility
 {
     /// <summary>
@@ -12,5 +13,9 @@ namespace JaltaVan.Utility
         public delegate void DWarn(object message);
         public delegate void DError(object message);
         public delegate void DFatal(object message);
+
+        private static readonly ILog logger = LogManager.GetLogger(typeof(LogHelper));
+        public static DInfo Info = logger.Info;
+        public static DError Error = logger.Error;
     }
 }

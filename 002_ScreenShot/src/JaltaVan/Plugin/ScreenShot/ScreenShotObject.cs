@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 
 using Chromium;
-using Chromium.Event;
 using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;

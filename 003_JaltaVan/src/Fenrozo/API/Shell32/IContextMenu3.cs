@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using Fenrozo.API.Windows;
+using IStream = System.Runtime.InteropServices.ComTypes.IStream;
 
 namespace Fenrozo.API.Shell32
 {
