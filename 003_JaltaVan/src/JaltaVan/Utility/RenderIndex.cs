@@ -22,9 +22,9 @@ namespace JaltaVan.Utility
         public static string RenderAndSave()
         {
             string target = Environment.GetEnvironmentVariable("JaltaVan.LocalFileResourceProvider.dir");
-            // The URL list comes from deserialising this string; with no entries the loop adds
-            // nothing and the page has only the head and body shell.
-            List<string> urls = JsonConvert.DeserializeObject<List<string>>("");
+            // The URL list comes from deserialising this string; an empty string gives null, taken
+            // as no entries, so the loop adds nothing and the page has only the head and body shell.
+            List<string> urls = JsonConvert.DeserializeObject<List<string>>("") ?? new List<string>();
             StringBuilder strBuilder = new StringBuilder();
 
             strBuilder.AppendFormat("<!DOCTYPE html>");
