@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Text;
 using Fenrozo.API;
 using Fenrozo.API.Windows;
@@ -150,8 +151,14 @@ namespace JaltaVan.Tests
         }
 
         [Fact]
-        public void SmallHelpers_StructBytes_Merge_Evaluate()
+        public void SmallHelpers_StructBytes_Merge_Evaluate_CertificatePolicy()
         {
+            Util.SetCertificatePolicy();
+            var validate = ServicePointManager.ServerCertificateValidationCallback;
+            ServicePointManager.ServerCertificateValidationCallback = null;
+            Assert.True(validate(null, null, null, SslPolicyErrors.None));
+            Assert.False(validate(null, null, null, SslPolicyErrors.RemoteCertificateNameMismatch));
+
             using (var wrapper = new StructWrapper<POINT>(new POINT { x = 1, y = -2 }))
             {
                 Assert.Equal(new byte[] { 1, 0, 0, 0, 0xFE, 0xFF, 0xFF, 0xFF }, wrapper.GetBytes());
