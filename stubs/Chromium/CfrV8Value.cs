@@ -63,7 +63,6 @@ namespace Chromium.Remote
             return value == null ? null : CreateString(value);
         }
 
-        public bool IsString { get { return value is string; } }
         public bool IsInt { get { return value is int; } }
         public bool IsBool { get { return value is bool; } }
         public bool IsObject { get { return properties != null; } }
