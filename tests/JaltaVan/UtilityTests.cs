@@ -43,7 +43,7 @@ namespace JaltaVan.Tests
         }
 
         [Fact]
-        public void EncryptedProvider_TakesItsRootFromTheEnvironment_AndItsPlaceholderKeyIsRefused()
+        public void EncryptedProvider_TakesItsRootFromTheEnvironment_AndStoresWithItsPlaceholderKeyInOneCipherBlock()
         {
             string root = Path.Combine(Path.GetTempPath(), "enc" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable(EncryptedLocalFileResourceProvider.PARAM_RESOURCE_ROOT_NAME, root + "/");
