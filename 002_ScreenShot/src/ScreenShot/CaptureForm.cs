@@ -801,6 +801,10 @@ namespace ScreenShot
             {
                 components.Dispose();
             }
+            if (disposing && BackgroundImage != null)
+            {
+                BackgroundImage.Dispose();
+            }
             base.Dispose(disposing);
         }
         #endregion ##########################################################################

@@ -108,17 +108,18 @@ namespace JaltaVan.Plugin.ScreenShot
                                 int thumbnailWidth;
                                 int thumbnailHeight;
                                 // Scales the longer side down to the threshold and keeps the
-                                // aspect ratio, truncating the other side: 1920x1080 at threshold
-                                // 200 gives 200x112. A square image takes the height branch.
+                                // aspect ratio, truncating the other side to no less than 1 pixel:
+                                // 1920x1080 at threshold 200 gives 200x112. A square image takes
+                                // the height branch.
                                 if (img.Width > img.Height)
                                 {
                                     thumbnailWidth = thumbnailThreshold;
-                                    thumbnailHeight = (int) (img.Height / ((float) img.Width / (float) thumbnailThreshold));
+                                    thumbnailHeight = Math.Max(1, (int) (img.Height / ((float) img.Width / (float) thumbnailThreshold)));
                                 }
                                 else
                                 {
                                     thumbnailHeight = thumbnailThreshold;
-                                    thumbnailWidth = (int) (img.Width / ((float) img.Height / (float) thumbnailThreshold));
+                                    thumbnailWidth = Math.Max(1, (int) (img.Width / ((float) img.Height / (float) thumbnailThreshold)));
                                 }
 
                                 using (Image thumbnailImg = new Bitmap(thumbnailWidth, thumbnailHeight))
