@@ -34,7 +34,7 @@ namespace JaltaVan.Tests
         }
 
         [Fact]
-        public void RenderIndexInit_ReturnsAndSavesOnlyNewOrNewerResources()
+        public void RenderIndexInit_ReturnsOnlyNewOrNewerResources_AndSavesTheWholeList()
         {
             using (var server = new FileServer())
             {
@@ -54,7 +54,7 @@ namespace JaltaVan.Tests
 
                 Assert.Equal(new[] { "newer", "added" }, changed["widgets.json"].ConvertAll(r => r.name));
                 var saved = JsonConvert.DeserializeObject<List<LocalResource>>(File.ReadAllText(Path.Combine(Base, "widgets.json")));
-                Assert.Equal(new[] { "newer", "added" }, saved.ConvertAll(r => r.name));
+                Assert.Equal(new[] { "same", "newer", "added" }, saved.ConvertAll(r => r.name));
             }
         }
 

@@ -54,10 +54,17 @@ namespace JaltaVan.Tests
                 Assert.Equal("http://prod", ConfigFactory.selectSystemBak.domain);
                 var saved = JsonConvert.DeserializeObject<List<SystemBak>>(File.ReadAllText(file));
                 Assert.Equal(new[] { false, true }, saved.Select(s => s.selected));
+
+                // Without the file there are no environments, and none is active.
+                File.Delete(file);
+                typeof(ConfigFactory).TypeInitializer.Invoke(null, null);
+                Assert.Empty(ConfigFactory.SystemBakList);
+                Assert.Null(ConfigFactory.selectSystemBak);
             }
             finally
             {
                 File.WriteAllText(file, shipped);
+                typeof(ConfigFactory).TypeInitializer.Invoke(null, null);
             }
         }
 
@@ -119,7 +126,7 @@ namespace JaltaVan.Tests
             });
 
             MultiLangUtil.SwitchLanguage("en-US");
-            MultiLangUtil.ShowMessageBox("Message_Install_New_Version", "Update", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            MultiLangUtil.ShowMessageBox("Message_Install_New_Version", "MessageBox_Header_Title_Autoupdate", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
             Assert.Equal(DialogResult.Yes, VALROVEXMessageBox.MessageBoxDialogResult);
             Assert.Equal("Update|A new version is available. Install it now?", text);

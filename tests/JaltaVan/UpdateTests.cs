@@ -83,6 +83,10 @@ namespace JaltaVan.Tests
             var helper = Check(config, config, CheckUpdateResult.Need);
             Assert.True(helper.IsOnlyWidgetUpdate);
             Assert.False(helper.IsSelfUpdateNeed);
+
+            // A widget list the server does not have gives nothing to update.
+            File.Delete(server.Root + Widgets);
+            Assert.False(Check(config, config, CheckUpdateResult.NoNeed).IsOnlyWidgetUpdate);
         }
 
         [Fact]
@@ -130,6 +134,19 @@ namespace JaltaVan.Tests
             Assert.Equal("body{}", File.ReadAllText(Path.Combine(Base, "www/node_modules/widgets/app.css")));
             Assert.Contains("\"1.0.1\"", File.ReadAllText(Path.Combine(Base, "www" + Widgets)));
             Assert.False(Directory.Exists(Path.Combine(Base, "temp/www")));
+
+            // A folder that cannot be made in www fails the download.
+            string widgets = Path.Combine(Base, "www/node_modules/widgets");
+            Directory.Delete(widgets, true);
+            File.WriteAllText(widgets, "");
+            try
+            {
+                Assert.Throws<Exception>(() => WidgetDownloader.DownloadManager());
+            }
+            finally
+            {
+                File.Delete(widgets);
+            }
         }
     }
 }

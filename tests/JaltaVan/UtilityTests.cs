@@ -30,6 +30,8 @@ namespace JaltaVan.Tests
                 Assert.False(provider.Exists("/a.txt"));
 
                 using (var writer = new StreamWriter(provider.Store("/a.txt")))
+                    writer.Write("stored text, the longer one");
+                using (var writer = new StreamWriter(provider.Store("/a.txt")))
                     writer.Write("stored text");
 
                 Assert.True(provider.Exists("/a.txt"));
@@ -55,12 +57,17 @@ namespace JaltaVan.Tests
                 Assert.True(Directory.Exists(root));
                 Assert.Null(provider.Load("/missing.js"));
 
-                // Store encrypts with the placeholder key and IV into whole cipher blocks.
+                // Store encrypts with the placeholder key and IV into whole cipher blocks, replacing
+                // what was there; Load decrypts it again.
+                using (var writer = new StreamWriter(provider.Store("/sub/a.js")))
+                    writer.Write("app(); app(); app(); app(); app(); app();");
                 using (var writer = new StreamWriter(provider.Store("/sub/a.js")))
                     writer.Write("app();");
                 Assert.True(provider.Exists("/sub/a.js"));
                 Assert.Equal(16, File.ReadAllBytes(Path.Combine(root, "sub/a.js")).Length);
                 Assert.DoesNotContain("app();", File.ReadAllText(Path.Combine(root, "sub/a.js")));
+                using (var reader = new StreamReader(provider.Load("/sub/a.js")))
+                    Assert.Equal("app();", reader.ReadToEnd());
             }
             finally
             {
@@ -174,11 +181,15 @@ namespace JaltaVan.Tests
         }
 
         [Fact]
-        public void WindowsHelper_OpensExplorerWithThePath()
+        public void WindowsHelper_OpensExplorerWithThePathAsOneArgument()
         {
             StandIns.Clear();
-            WindowsHelper.OpenFolderSelectFile("/tmp/report.pdf");
-            Assert.Equal("/select,/tmp/report.pdf", StandIns.WaitFor("Explorer.exe")[2]);
+            WindowsHelper.OpenFolderSelectFile("/tmp/my report.pdf");
+            Assert.Equal(new[] { "/select,/tmp/my report.pdf", "1" }, StandIns.WaitFor("Explorer.exe").Skip(2));
+
+            StandIns.Clear();
+            WindowsHelper.OpenFile("/tmp/my report.pdf");
+            Assert.Equal(new[] { "/tmp/my report.pdf", "1" }, StandIns.WaitFor("Explorer.exe").Skip(2));
         }
     }
 }

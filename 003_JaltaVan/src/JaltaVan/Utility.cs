@@ -21,11 +21,11 @@ namespace JaltaVan
 
         /// <summary>
         /// The first entry with selected set becomes active; if none is set, selectSystemBak stays
-        /// null.
+        /// null. A missing or empty file gives an empty list.
         /// </summary>
         static ConfigFactory()
         {
-            systemBakJsonList = GetSystemBackObj();
+            systemBakJsonList = GetSystemBackObj() ?? new List<SystemBak>();
             foreach (SystemBak sb in systemBakJsonList)
             {
                 if (sb.selected.ToString().ToLower() == "true")

@@ -102,8 +102,8 @@ namespace JaltaVan.Utility
                 var files = new string[] { "*.js", "*.css" }.SelectMany(i => Directory.GetFiles(assetPath, i, SearchOption.AllDirectories)).ToArray();
                 foreach (var file in files)
                 {
-                    // The stream stays open while the map holds it.
-                    var f = File.OpenRead(file);
+                    // The file is read into memory, so no file handle stays open.
+                    var f = new MemoryStream(File.ReadAllBytes(file));
                     // The key is the path relative to the extension folder with forward slashes,
                     // such as "/scripts/app.js", the same form ExtractFilePath returns.
                     getStreams.Add(file.Replace(dir.FullName, "").Replace("\\", "/"), f);

@@ -94,7 +94,8 @@ namespace JaltaVan.Utility
         {
             try
             {
-                return new BufferedStream(new FileStream(Root + path, FileMode.Open));
+                return new CryptoStream(new BufferedStream(new FileStream(Root + path, FileMode.Open)),
+                    new RijndaelManaged().CreateDecryptor(key, IV), CryptoStreamMode.Read);
             }
             catch (IOException)
             {
@@ -149,7 +150,7 @@ namespace JaltaVan.Utility
                 }
 
                 BufferedStream bufferStream = new BufferedStream(new FileStream(fileInfo.FullName,
-                        FileMode.OpenOrCreate));
+                        FileMode.Create));
 
                 RijndaelManaged rmd = new RijndaelManaged();
 

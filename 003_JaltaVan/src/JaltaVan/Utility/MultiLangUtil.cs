@@ -102,7 +102,7 @@ namespace JaltaVan.Utility
         {
             string str1 = MultiLangUtil.GetContent(resourceMessageTextID);
 
-            string str2 = resourceMessageTitleID;
+            string str2 = MultiLangUtil.GetContent(resourceMessageTitleID);
             VALROVEXMessageBox.Show(str1, str2, messageBoxIcon, messageBoxButton);
                  
         }

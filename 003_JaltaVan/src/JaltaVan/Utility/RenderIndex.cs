@@ -57,7 +57,7 @@ namespace JaltaVan.Utility
             // FileMode.Create truncates an existing index.html, so each call fully replaces the
             // page.
             FileStream fs = new FileStream(target + @"\index.html", FileMode.Create);
-            byte[] data = System.Text.Encoding.Default.GetBytes(strBuilder.ToString());
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(strBuilder.ToString());
             fs.Write(data, 0, data.Length);
             fs.Flush();
             fs.Close();
@@ -66,7 +66,7 @@ namespace JaltaVan.Utility
 
         /// <summary>
         /// A string that names an existing local file is read from disk; anything else is fetched
-        /// as a URL. Both are read with the system default encoding and trimmed.
+        /// as a URL. Both are read as UTF-8 and trimmed.
         /// </summary>
         public static string LoadJson(String url)
         {
@@ -79,7 +79,7 @@ namespace JaltaVan.Utility
             string content = "";
             if (File.Exists(url))
             {
-                var file = new StreamReader(url, Encoding.Default);
+                var file = new StreamReader(url, Encoding.UTF8);
 
                 content = file.ReadToEnd().Trim();
                 file.Dispose();
@@ -89,12 +89,11 @@ namespace JaltaVan.Utility
             {
                 var webRequest = WebRequest.Create(url);
                 webRequest.PreAuthenticate = true;
-                var remoteFile = new StreamReader(webRequest.GetResponse().GetResponseStream(), Encoding.Default);
-
-                content = remoteFile.ReadToEnd().Trim();
-
-                remoteFile.Dispose();
-                remoteFile.Close();
+                using (var response = webRequest.GetResponse())
+                using (var remoteFile = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                {
+                    content = remoteFile.ReadToEnd().Trim();
+                }
             }
             return content;
         }
@@ -151,11 +150,11 @@ namespace JaltaVan.Utility
                         needToDownload = remoteJson;
                     }
 
-                    // The local list is overwritten with only the changed entries, not the full
-                    // remote list, so the next run compares against that subset.
+                    // The local list is overwritten with the full remote list, so the next run
+                    // compares against every entry.
                     if (needToDownload != null && needToDownload.Count > 0)
                     {
-                        SaveToLocal(needToDownload, filename);
+                        SaveToLocal(remoteJson, filename);
                         dpath.Add(filename, needToDownload);
                     }
                 }
@@ -172,7 +171,7 @@ namespace JaltaVan.Utility
             string jsonPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filename);
             FileStream fs = new FileStream(jsonPath, FileMode.Create);
             string jsonContent = JsonConvert.SerializeObject(jsonList);
-            byte[] data = System.Text.Encoding.Default.GetBytes(jsonContent.ToString());
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(jsonContent.ToString());
 
             fs.Write(data, 0, data.Length);
             fs.Flush();

@@ -58,9 +58,7 @@ namespace JaltaVan.Utility
 
         public Stream Store(string path)
         {
-            // OpenOrCreate does not truncate, so writing shorter content leaves old bytes at the
-            // end of the file.
-            return new BufferedStream(new FileStream(root + path, FileMode.OpenOrCreate));
+            return new BufferedStream(new FileStream(root + path, FileMode.Create));
         }
 
         public System.IO.Stream Load1(string path)

@@ -156,6 +156,7 @@ namespace JaltaVan.Utility
             cMessageBox.setMessage(messageText);
             cMessageBox.addButton(MessageBoxButtons.OK);
             cMessageBox.ShowDialog();
+            cMessageBox.Dispose();
         }
 
         public static DialogResult MessageBoxDialogResult { get; set; }
@@ -168,6 +169,7 @@ namespace JaltaVan.Utility
             cMessageBox.addIconImage(MessageBoxIcon.Information);
             cMessageBox.addButton(MessageBoxButtons.OK);
             cMessageBox.ShowDialog();
+            cMessageBox.Dispose();
         }
 
         internal static void Show(string messageText,string messageTitle, MessageBoxIcon messageIcon , MessageBoxButtons messageButton)
@@ -186,6 +188,7 @@ namespace JaltaVan.Utility
             // the moment it is created.
             cMessageBox.setMessage(messageText);
             cMessageBox.Text = messageTitle;
+            cMessageBox.addIconImage(messageIcon);
             
            
 
@@ -194,6 +197,7 @@ namespace JaltaVan.Utility
             // Only this overload records the choice. The static value is shared by every dialog
             // and keeps the last result until the next call here.
             MessageBoxDialogResult= cMessageBox.ShowDialog();
+            cMessageBox.Dispose();
 
         }
 

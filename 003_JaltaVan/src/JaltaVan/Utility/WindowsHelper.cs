@@ -6,13 +6,13 @@ namespace JaltaVan.Utility
     {
         public static void OpenFile(string path)
         {
-            // The path is passed unquoted, so a path containing spaces may be split by Explorer.
-            Process.Start(new ProcessStartInfo("Explorer.exe") { Arguments = path });
+            // The path is quoted, so a path containing spaces stays one argument.
+            Process.Start(new ProcessStartInfo("Explorer.exe") { Arguments = "\"" + path + "\"" });
         }
         public static void OpenFolderSelectFile(string path)
         {
             // Opens the containing folder with the file selected.
-            Process.Start(new ProcessStartInfo("Explorer.exe") { Arguments = " /select," + path });
+            Process.Start(new ProcessStartInfo("Explorer.exe") { Arguments = " /select,\"" + path + "\"" });
         }
     }
 }

@@ -25,7 +25,7 @@ namespace JaltaVan.WidgetManager
         {
             try
             {
-                var m_strServerUri = ConfigFactory.GetServerUrl();
+                var m_strServerUri = serverUrl ?? ConfigFactory.GetServerUrl();
                 LogHelper.Info("DownloadManager(): serverUrl " + m_strServerUri);
                 var tempFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp\\www\\");
                 if (Directory.Exists(tempFolderPath))
@@ -106,6 +106,7 @@ namespace JaltaVan.WidgetManager
             catch (Exception exceptionMF)
             {
                 LogHelper.Info("MoveFiles() : Error in Moving files from temp to www folder - " + exceptionMF.ToString() + "\n" + exceptionMF.StackTrace);
+                throw;
             }
         }
 
@@ -117,7 +118,7 @@ namespace JaltaVan.WidgetManager
                 string jsonData = "";
                 if (File.Exists(url))
                 {
-                    StreamReader sr = new StreamReader(url, System.Text.Encoding.Default);
+                    StreamReader sr = new StreamReader(url, System.Text.Encoding.UTF8);
                     jsonData = sr.ReadToEnd().Trim();
                     sr.Dispose();
                     sr.Close();
@@ -127,10 +128,11 @@ namespace JaltaVan.WidgetManager
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     request.KeepAlive = false;
                     request.PreAuthenticate = true;
-                    StreamReader reader = new StreamReader(request.GetResponse().GetResponseStream(), System.Text.Encoding.Default);
-                    jsonData = reader.ReadToEnd().Trim();
-                    reader.Dispose();
-                    reader.Close();
+                    using (WebResponse response = request.GetResponse())
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                    {
+                        jsonData = reader.ReadToEnd().Trim();
+                    }
                 }
 
                 return jsonData;
@@ -222,6 +224,10 @@ namespace JaltaVan.WidgetManager
         {
             string serverUrl = ConfigFactory.GetServerUrl();
             Dictionary<string, List<ResourceMetadata>> dictionaryJsonList = Init(serverUrl, true);
+            if (dictionaryJsonList == null)
+            {
+                return false;
+            }
             List<string> downloadUrl = new List<string>();
             //To store all the files need to be updated
             foreach (var key in dictionaryJsonList.Keys)
@@ -262,7 +268,7 @@ namespace JaltaVan.WidgetManager
 
                 FileStream fs = new FileStream(Path.Combine(path, filename), FileMode.Create);
                 string output = JsonConvert.SerializeObject(jsonList);
-                byte[] buffur = System.Text.Encoding.Default.GetBytes(output.ToString());
+                byte[] buffur = System.Text.Encoding.UTF8.GetBytes(output.ToString());
                 fs.Write(buffur, 0, buffur.Length);
                 fs.Flush();
                 fs.Close();
@@ -343,6 +349,7 @@ namespace JaltaVan.WidgetManager
         private static string GetVersionString(string input)
         {
             string include = ".";
+            input = input ?? "";
             StringBuilder sb = new StringBuilder(input.Length);
             for (int i = 0; i < input.Length; i++)
             {

@@ -233,8 +233,10 @@ namespace Fenrozo.API.Shell32
         int BindToStorage([In]  IntPtr pidl, [In]  IntPtr pbc, [In]  ref Guid riid, out object ppv);
 
         /// <summary>
-        /// Without PreserveSig, a failing HRESULT here becomes an exception.
+        /// PreserveSig hands back the raw HRESULT, whose code part holds the sort order of the two
+        /// items.
         /// </summary>
+        [PreserveSig]
         int CompareIDs([In]  int lParam, [In]  IntPtr pidl1, [In]  IntPtr pidl2);
 
         [PreserveSig]
