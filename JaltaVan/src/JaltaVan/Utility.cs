@@ -145,10 +145,9 @@ namespace JaltaVan
         private static List<SystemBak> GetSystemBackObj()
         {
             String info = "";
-            String configFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SystemBak.json");
-            if (File.Exists(configFilePath))
+            if (File.Exists(systemBakJsonPath))
             {
-                StreamReader reader = new StreamReader(configFilePath);
+                StreamReader reader = new StreamReader(systemBakJsonPath);
                 info = reader.ReadToEnd();
                 reader.Close();
                 return JsonConvert.DeserializeObject<List<SystemBak>>(info);

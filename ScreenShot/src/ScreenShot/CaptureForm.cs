@@ -721,13 +721,13 @@ namespace ScreenShot
             if (_status == CaptureStatus.Selected)
             {
                 // ツールバーの左位置
-                var x = _capturedArea.Right - _toolbar.Width - 5;
+                var x = _capturedArea.Right - _toolbar.Width - SPAN_AREATOOLBAR;
                 // 画面外にならないように位置補正
                 if (x < 0) { x = 0; }
                 // ツールバーの上位置
-                var y = _capturedArea.Bottom + 5;
+                var y = _capturedArea.Bottom + SPAN_AREATOOLBAR;
                 // 画面外にならないように位置補正
-                if (y + _toolbar.Height > this.Bottom) { y = _capturedArea.Bottom - 5 - _toolbar.Height; }
+                if (y + _toolbar.Height > this.Bottom) { y = _capturedArea.Bottom - SPAN_AREATOOLBAR - _toolbar.Height; }
                 // ツールバーの位置を下の右へ
                 _toolbar.Location = new Point(x, y);
                 // ツールバー表示

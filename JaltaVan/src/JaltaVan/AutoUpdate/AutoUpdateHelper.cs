@@ -14,8 +14,8 @@ namespace JaltaVan.AutoUpdate
 {
     public class AutoUpdateHelper
     {
-        private static string AUTO_UPDATE_EXE_NAME = IniHelper.GetIniConfigValue("AutoupdateName", "AutoUpdate") + ".exe";
-        private static string AUTO_UPDATE_COPY_EXE_NAME = IniHelper.GetIniConfigValue("AutoupdateCopyName", "AutoUpdateCopy") + ".exe";
+        private static string AUTO_UPDATE_EXE_NAME = IniHelper.GetIniConfigValue(IniHelper.INI_SECTION_AUTOUPDATE_NAME, IniHelper.INI_KEY_UPDATE_EXE) + ".exe";
+        private static string AUTO_UPDATE_COPY_EXE_NAME = IniHelper.GetIniConfigValue(IniHelper.INI_SECTION_AUTOUPDATECOPY_NAME, IniHelper.INI_KEY_UPDATE_COPY_EXE) + ".exe";
 
         private const string AUTO_UPDATE_CONFIG_NAME = "AutoUpdateConfig.xml";
 
@@ -240,7 +240,7 @@ namespace JaltaVan.AutoUpdate
             if (NofityShutdown != null)
                 NofityShutdown(null, null);
             System.Threading.Thread.Sleep(200);
-            var processName = Utility.IniHelper.GetIniConfigValue("ApplicationName", "JaltaVan");
+            var processName = IniHelper.GetIniConfigValue(IniHelper.INI_SECTION_MAIN_APPLICATION_NAME, IniHelper.INI_KEY_MAIN_EXE);
             ProcessHelper.ExecuteTaskKill(processName);
         }
     }

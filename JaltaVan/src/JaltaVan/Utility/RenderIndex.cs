@@ -21,7 +21,7 @@ namespace JaltaVan.Utility
         /// </summary>
         public static string RenderAndSave()
         {
-            string target = Environment.GetEnvironmentVariable("JaltaVan.LocalFileResourceProvider.dir");
+            string target = Environment.GetEnvironmentVariable(EncryptedLocalFileResourceProvider.PARAM_RESOURCE_ROOT_NAME);
             // The URL list comes from deserialising this string; an empty string gives null, taken
             // as no entries, so the loop adds nothing and the page has only the head and body shell.
             List<string> urls = JsonConvert.DeserializeObject<List<string>>("") ?? new List<string>();

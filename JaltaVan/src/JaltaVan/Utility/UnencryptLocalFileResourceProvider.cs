@@ -35,7 +35,7 @@ namespace JaltaVan.Utility
         {
             if (root == null)
             {
-                root = Environment.GetEnvironmentVariable("JaltaVan.LocalFileResourceProvider.dir");
+                root = Environment.GetEnvironmentVariable(EncryptedLocalFileResourceProvider.PARAM_RESOURCE_ROOT_NAME);
             }
             if (!Directory.Exists(root))
             {
