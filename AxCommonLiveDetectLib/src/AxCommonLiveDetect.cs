@@ -47,8 +47,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("StartLiveDetection", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool result = ocx.StartLiveDetection();
-            return result;
+            return ocx.StartLiveDetection();
         }
 
         public virtual string GetQualifiedImageByIndex(ushort nImgIndex)
@@ -57,8 +56,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetQualifiedImageByIndex", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string result = ocx.GetQualifiedImageByIndex(nImgIndex);
-            return result;
+            return ocx.GetQualifiedImageByIndex(nImgIndex);
         }
 
         /// <summary>
@@ -71,8 +69,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetShrinkQualifiedImageByIndex", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string result = ocx.GetShrinkQualifiedImageByIndex(nImgIndex);
-            return result;
+            return ocx.GetShrinkQualifiedImageByIndex(nImgIndex);
         }
 
         public virtual string GetVersion()
@@ -81,8 +78,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetVersion", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string result = ocx.GetVersion();
-            return result;
+            return ocx.GetVersion();
         }
 
         public virtual bool StartVedio()
@@ -91,8 +87,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("StartVedio", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool result = ocx.StartVedio();
-            return result;
+            return ocx.StartVedio();
         }
 
         public virtual bool StopVedio()
@@ -101,8 +96,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("StopVedio", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool result = ocx.StopVedio();
-            return result;
+            return ocx.StopVedio();
         }
 
         public virtual string GetUnqualifiedInfo()
@@ -111,8 +105,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetUnqualifiedInfo", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string result = ocx.GetUnqualifiedInfo();
-            return result;
+            return ocx.GetUnqualifiedInfo();
         }
 
         public virtual string getProduct()
@@ -121,8 +114,7 @@ namespace AxCommonLiveDetectLib
             {
                 throw new AxHost.InvalidActiveXStateException("getProduct", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string result = ocx.getProduct();
-            return result;
+            return ocx.getProduct();
         }
 
         protected override void CreateSink()

@@ -21,10 +21,8 @@ namespace AxCommonLiveDetectLib
 
        public virtual void LiveDetectStatusEvent(short nGatherImgs)
        {
-          _DCommonLiveDetectEvents_LiveDetectStatusEventEvent liveDetectStatusEventEvent;
-          liveDetectStatusEventEvent = new _DCommonLiveDetectEvents_LiveDetectStatusEventEvent(nGatherImgs);
           // Handlers receive the wrapper control as sender, not this sink.
-          parent.RaiseOnLiveDetectStatusEvent(parent, liveDetectStatusEventEvent);
+          parent.RaiseOnLiveDetectStatusEvent(parent, new _DCommonLiveDetectEvents_LiveDetectStatusEventEvent(nGatherImgs));
        }
    }
 }

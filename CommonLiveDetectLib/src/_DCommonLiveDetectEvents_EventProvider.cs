@@ -23,7 +23,7 @@ namespace CommonLiveDetectLib
             IConnectionPoint tmp = null;
             Guid g = new Guid("29A98D09-1DE8-41B1-9FB9-45026CD6352D");
             m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = (IConnectionPoint)tmp;
+            m_ConnectionPoint = tmp;
             m_aEventSinkHelpers = new ArrayList();
         }
 

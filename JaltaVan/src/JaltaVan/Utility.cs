@@ -28,7 +28,7 @@ namespace JaltaVan
             systemBakJsonList = GetSystemBackObj() ?? new List<SystemBak>();
             foreach (SystemBak sb in systemBakJsonList)
             {
-                if (sb.selected.ToString().ToLower() == "true")
+                if (sb.selected)
                 {
                     selectSystemBak = sb;
                     break;
@@ -75,7 +75,7 @@ namespace JaltaVan
             foreach (SystemBak sb in systemBakJsonList)
             {
                 sb.selected = false;
-                if (sb.key.ToString().ToLower() == env)
+                if (sb.key.ToLower() == env)
                 {
                     sb.selected = true;
                     selectSystemBak = sb;
@@ -163,7 +163,7 @@ namespace JaltaVan
             UriBuilder builder = new UriBuilder(baseAddress);
             builder.Path = url;
 
-            return (builder.Uri.ToString());
+            return builder.Uri.ToString();
         }
 
     }

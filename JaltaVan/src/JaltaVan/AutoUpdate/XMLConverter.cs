@@ -20,7 +20,7 @@ namespace JaltaVan.AutoUpdate
                 System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding(false);
                 writer = new StreamWriter(xmlFile, false, utf8);
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                serializer.Serialize((TextWriter)writer, (T)obj);
+                serializer.Serialize(writer, obj);
                 writer.Close();
             }
             finally
@@ -48,7 +48,7 @@ namespace JaltaVan.AutoUpdate
                     System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding(false);
                     reader = new StreamReader(xmlFile, utf8);
                     XmlSerializer xs = new XmlSerializer(typeof(T));
-                    result = (T)xs.Deserialize((TextReader)reader);
+                    result = (T)xs.Deserialize(reader);
                 }
 
                 return result;

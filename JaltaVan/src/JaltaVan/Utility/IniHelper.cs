@@ -90,7 +90,7 @@ namespace JaltaVan.Utility
             // Values longer than 254 characters are cut off, since the buffer also holds the
             // terminating null.
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(section, key, "", temp, 255, iniFilePath);
+            GetPrivateProfileString(section, key, "", temp, 255, iniFilePath);
             return temp.ToString();
         }
 

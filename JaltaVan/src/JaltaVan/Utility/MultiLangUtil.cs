@@ -100,10 +100,7 @@ namespace JaltaVan.Utility
         public static void ShowMessageBox(string resourceMessageTextID,string resourceMessageTitleID, 
             MessageBoxButtons messageBoxButton, MessageBoxIcon messageBoxIcon)
         {
-            string str1 = MultiLangUtil.GetContent(resourceMessageTextID);
-
-            string str2 = MultiLangUtil.GetContent(resourceMessageTitleID);
-            VALROVEXMessageBox.Show(str1, str2, messageBoxIcon, messageBoxButton);
+            VALROVEXMessageBox.Show(GetContent(resourceMessageTextID), GetContent(resourceMessageTitleID), messageBoxIcon, messageBoxButton);
                  
         }
     }

@@ -171,7 +171,7 @@ namespace JaltaVan.Utility
             string jsonPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filename);
             FileStream fs = new FileStream(jsonPath, FileMode.Create);
             string jsonContent = JsonConvert.SerializeObject(jsonList);
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(jsonContent.ToString());
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(jsonContent);
 
             fs.Write(data, 0, data.Length);
             fs.Flush();

@@ -92,7 +92,7 @@ namespace JaltaVan.WidgetManager
 
                 try
                 {
-                    LogHelper.Info("MoveFiles() : Deleting - " + sourcePath.ToString());
+                    LogHelper.Info("MoveFiles() : Deleting - " + sourcePath);
                     if (Directory.Exists(sourcePath))
                     {
                         Directory.Delete(sourcePath, true);
@@ -268,8 +268,8 @@ namespace JaltaVan.WidgetManager
 
                 FileStream fs = new FileStream(Path.Combine(path, filename), FileMode.Create);
                 string output = JsonConvert.SerializeObject(jsonList);
-                byte[] buffur = System.Text.Encoding.UTF8.GetBytes(output.ToString());
-                fs.Write(buffur, 0, buffur.Length);
+                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(output);
+                fs.Write(buffer, 0, buffer.Length);
                 fs.Flush();
                 fs.Close();
                 fs.Dispose();

@@ -114,12 +114,12 @@ namespace JaltaVan.Plugin.ScreenShot
                                 if (img.Width > img.Height)
                                 {
                                     thumbnailWidth = thumbnailThreshold;
-                                    thumbnailHeight = Math.Max(1, (int) (img.Height / ((float) img.Width / (float) thumbnailThreshold)));
+                                    thumbnailHeight = Math.Max(1, (int) (img.Height / ((float) img.Width / thumbnailThreshold)));
                                 }
                                 else
                                 {
                                     thumbnailHeight = thumbnailThreshold;
-                                    thumbnailWidth = Math.Max(1, (int) (img.Width / ((float) img.Height / (float) thumbnailThreshold)));
+                                    thumbnailWidth = Math.Max(1, (int) (img.Width / ((float) img.Height / thumbnailThreshold)));
                                 }
 
                                 using (Image thumbnailImg = new Bitmap(thumbnailWidth, thumbnailHeight))
