@@ -75,14 +75,14 @@ namespace JaltaVan.Utility
                 // Loading from bytes leaves the DLL file unlocked on disk.
                 Assembly assembly = Assembly.Load(File.ReadAllBytes(file));
                 string[] names = assembly.GetManifestResourceNames();
-                Dictionary<string, Stream> getStreams = new Dictionary<string, Stream>(StringComparer.OrdinalIgnoreCase);
+                Dictionary<string, Stream> streams = new Dictionary<string, Stream>(StringComparer.OrdinalIgnoreCase);
                 foreach (var name in names)
                 {
                     var filePath = ExtractFilePath(name);
                     // Add throws if two resource names map to the same path. Keys ignore case.
-                    getStreams.Add(filePath, assembly.GetManifestResourceStream(name));
+                    streams.Add(filePath, assembly.GetManifestResourceStream(name));
                 }
-                _assets.Add(Path.GetFileNameWithoutExtension(file), getStreams);
+                _assets.Add(Path.GetFileNameWithoutExtension(file), streams);
             }
         }
         public void LoadAllAssetsFromPath()
@@ -98,7 +98,7 @@ namespace JaltaVan.Utility
             foreach (var assetPath in dirs)
             {
                 var dir = new DirectoryInfo(assetPath);
-                Dictionary<string, Stream> getStreams = new Dictionary<string, Stream>(StringComparer.OrdinalIgnoreCase);
+                Dictionary<string, Stream> streams = new Dictionary<string, Stream>(StringComparer.OrdinalIgnoreCase);
                 var files = new string[] { "*.js", "*.css" }.SelectMany(i => Directory.GetFiles(assetPath, i, SearchOption.AllDirectories)).ToArray();
                 foreach (var file in files)
                 {
@@ -106,9 +106,9 @@ namespace JaltaVan.Utility
                     var f = new MemoryStream(File.ReadAllBytes(file));
                     // The key is the path relative to the extension folder with forward slashes,
                     // such as "/scripts/app.js", the same form ExtractFilePath returns.
-                    getStreams.Add(file.Replace(dir.FullName, "").Replace("\\", "/"), f);
+                    streams.Add(file.Replace(dir.FullName, "").Replace("\\", "/"), f);
                 }
-                _assets.Add(dir.Name, getStreams);
+                _assets.Add(dir.Name, streams);
             }
         }
         public Dictionary<string, Dictionary<string, Stream>> assets

@@ -53,20 +53,20 @@ namespace JaltaVan.Utility
 
             ICryptoTransform des_decrypt = m_des.CreateDecryptor();
 
-            byte[] decryptImgBuffer = new byte[input.Length / 2];
+            byte[] inBuffer = new byte[input.Length / 2];
 
             int j = 0;
-            for (int i = 0; i < decryptImgBuffer.Length; i++)
+            for (int i = 0; i < inBuffer.Length; i++)
             {
                 j = i * 2;
                 string sByte = input.Substring(j, 2);
-                decryptImgBuffer[i] = byte.Parse(sByte, System.Globalization.NumberStyles.HexNumber,
+                inBuffer[i] = byte.Parse(sByte, System.Globalization.NumberStyles.HexNumber,
                     System.Globalization.CultureInfo.InvariantCulture);
             }
 
-            byte[] outDecryptImgBuffer = des_decrypt.TransformFinalBlock(decryptImgBuffer, 0, decryptImgBuffer.Length);
+            byte[] outBuffer = des_decrypt.TransformFinalBlock(inBuffer, 0, inBuffer.Length);
 
-            return Encoding.UTF8.GetString(outDecryptImgBuffer);
+            return Encoding.UTF8.GetString(outBuffer);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace JaltaVan.Utility
     {
         //可以通过设定JaltaVan.LocalFileResourceProvider.dir来指定资源文件根目录
         /// <summary>
-        /// The PARAM_RESOURCE_ROO t_ NAME
+        /// The environment variable that names the resource root directory.
         /// </summary>
         public const string PARAM_RESOURCE_ROOT_NAME = "JaltaVan.LocalFileResourceProvider.dir";
 
@@ -58,7 +58,7 @@ namespace JaltaVan.Utility
             if (Root == null)
             {
                 //如果是空，使用程序目录下的www目录
-                Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.Combine("www"));
+                Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "www");
             }
             else
             {
@@ -108,7 +108,7 @@ namespace JaltaVan.Utility
         }
 
         /// <summary>
-        /// Load1s the specified path.
+        /// Opens the file at the specified path as it is, without the root or decryption.
         /// </summary>
         /// <param name="path">The path.</param>
         /// <returns>Stream.</returns>

@@ -64,7 +64,7 @@ namespace JaltaVan.Utility
                 try
                 {
                     // Downloads are serialised across threads.
-                    lock (ThLock)
+                    lock (ThreadLock)
                     {
                         using (var webClient = new PRIRIRIOWebClient.TimeoutWebClient())
                         {
@@ -88,13 +88,11 @@ namespace JaltaVan.Utility
             throw new WebException("Download fail");
         }
 
-        private static object ThLock = new object();
-
         public static void SetCertificatePolicy()
         {
-            ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(RemoteCertificateVaildate);
+            ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(RemoteCertificateValidate);
         }
-        private static bool RemoteCertificateVaildate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
+        private static bool RemoteCertificateValidate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
         {
             return error == SslPolicyErrors.None;
         }

@@ -119,7 +119,7 @@ namespace JaltaVan.Utility
 
             string[] jsonPaths = node.InnerText.Split(',');
 
-            Dictionary<string, List<LocalResource>> dpath = new Dictionary<string, List<LocalResource>>();
+            Dictionary<string, List<LocalResource>> changedLists = new Dictionary<string, List<LocalResource>>();
             foreach (string jsonpath in jsonPaths)
             {
                 // Skips empty items, for example from a trailing comma in "a.json,b.json,".
@@ -155,7 +155,7 @@ namespace JaltaVan.Utility
                     if (needToDownload != null && needToDownload.Count > 0)
                     {
                         SaveToLocal(remoteJson, filename);
-                        dpath.Add(filename, needToDownload);
+                        changedLists.Add(filename, needToDownload);
                     }
                 }
                 catch (WebException ex)
@@ -163,7 +163,7 @@ namespace JaltaVan.Utility
                     LogHelper.Error(ex);
                 }
             }
-            return dpath;
+            return changedLists;
         }
 
         private static void SaveToLocal(List<LocalResource> jsonList, string filename)

@@ -12,9 +12,9 @@ namespace JaltaVan.Utility
         public static void SetCertificatePolicy()
         {
             // Appended with +=, so repeated calls register the handler again.
-            ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(RemoteCertificateVaildate);
+            ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(RemoteCertificateValidate);
         }
-        private static bool RemoteCertificateVaildate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
+        private static bool RemoteCertificateValidate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
         {
             // Accepts a server certificate only when there are no policy errors.
             return error == SslPolicyErrors.None;

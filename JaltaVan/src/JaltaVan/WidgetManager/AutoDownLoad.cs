@@ -32,11 +32,8 @@ namespace JaltaVan.WidgetManager
         private string _downloadPath;
         private List<string> _downloadFiles;
         private int _filesNum = 5;
-        private string bs = "";
         private int _maxThreadNum;
         private static object _SyncLockObject = new object();
-        int i;
-        string _f;
         public DownloadFiles(string downloadPath, List<string> downloadFiles, int filesNums = 50)
         {
             this._downloadPath = downloadPath;
@@ -167,8 +164,8 @@ namespace JaltaVan.WidgetManager
                     else
                     {
                         index = index.Replace("<meta modify=\"true\">", "<meta modify=\"false\">");
-                        string cssthml = "";
-                        string jsthml = "";
+                        string cssHtml = "";
+                        string jsHtml = "";
                         foreach (string path in jsonPath)
                         {
                             string jsonFilePath = string.Format("{0}\\{1}{2}", appPath, resourcePath, path.Replace("/", "\\"));
@@ -198,14 +195,14 @@ namespace JaltaVan.WidgetManager
                             
                             // Each resource list gets its own block, tagged with its path, in the
                             // order listed in the config.
-                            cssthml += string.Format("<!-- {0} css start-->\n{1}\n<!-- {0} css end-->\n", path, cssStr);
-                            jsthml += string.Format("<!-- {0} js start-->\n{1}\n<!-- {0} js end-->\n", path, jsStr);
+                            cssHtml += string.Format("<!-- {0} css start-->\n{1}\n<!-- {0} css end-->\n", path, cssStr);
+                            jsHtml += string.Format("<!-- {0} js start-->\n{1}\n<!-- {0} js end-->\n", path, jsStr);
                         }
 
                         // Lazy match, so each start/end pair is replaced separately; [\s\S] lets
                         // it span lines. A page without the markers keeps its links unchanged.
-                        index = Regex.Replace(index, @"<!-- css start-->[\s\S]*?<!-- css end-->", string.Format("<!-- css start-->\n{0}\n<!-- css end-->", cssthml));
-                        index = Regex.Replace(index, @"<!-- js start-->[\s\S]*?<!-- js end-->", string.Format("<!-- js start-->\n{0}\n<!-- js end-->", jsthml));
+                        index = Regex.Replace(index, @"<!-- css start-->[\s\S]*?<!-- css end-->", string.Format("<!-- css start-->\n{0}\n<!-- css end-->", cssHtml));
+                        index = Regex.Replace(index, @"<!-- js start-->[\s\S]*?<!-- js end-->", string.Format("<!-- js start-->\n{0}\n<!-- js end-->", jsHtml));
                     }
 
                 }

@@ -40,9 +40,9 @@ namespace JaltaVan.WidgetManager
                 {
                     foreach (var resource in dictionaryJsonList[key])
                     {
-                        foreach (var files in resource.files)
+                        foreach (var file in resource.files)
                         {
-                            downloadUrl.Add(m_strServerUri + files);
+                            downloadUrl.Add(m_strServerUri + file);
                         }
                     }
                 }
@@ -69,12 +69,12 @@ namespace JaltaVan.WidgetManager
         {
             try
             {
-                foreach (var resourceMetaData in jsonList.Keys)
+                foreach (var jsonName in jsonList.Keys)
                 {
-                    string innerJsonPath = tempfolderPath + resourceMetaData;
+                    string innerJsonPath = tempfolderPath + jsonName;
                     if (File.Exists(innerJsonPath))
                     {
-                        string tempFolderNodePath = tempfolderPath + "node_modules\\" + resourceMetaData.Split('.')[0] + "\\" + resourceMetaData;
+                        string tempFolderNodePath = tempfolderPath + "node_modules\\" + jsonName.Split('.')[0] + "\\" + jsonName;
                         File.Move(innerJsonPath, tempFolderNodePath);
                     }
                 }
@@ -234,10 +234,10 @@ namespace JaltaVan.WidgetManager
             {
                 foreach (var resource in dictionaryJsonList[key])
                 {
-                    foreach (var files in resource.files)
+                    foreach (var file in resource.files)
                     {
-                        downloadUrl.Add(serverUrl + files);
-                        LogHelper.Info("Widget need to update name:" + files);
+                        downloadUrl.Add(serverUrl + file);
+                        LogHelper.Info("Widget need to update name:" + file);
                     }
                 }
             }
