@@ -27,9 +27,7 @@ namespace JaltaVan.Utility
                 if ((bool)mo["IPEnabled"] == true)
                 {
                     MACAddress = mo["MacAddress"].ToString();
-                    System.Array ar;
-                    ar = (System.Array)(mo.Properties["IpAddress"].Value);
-                    IPAddress = ar.GetValue(0).ToString();
+                    IPAddress = ((System.Array)mo.Properties["IpAddress"].Value).GetValue(0).ToString();
                     break;
                 }
             }

@@ -180,8 +180,7 @@ namespace JaltaVan.Utility
                  // The form grows one pixel per character plus 15 beyond its current width, so a
                  // 40-character message adds 55 pixels. Messages of 30 characters or fewer keep
                  // the designed width.
-                 int len = cMessageBox.Size.Width + messageText.Length + 15;
-                 cMessageBox.Width = len;
+                 cMessageBox.Width = cMessageBox.Size.Width + messageText.Length + 15;
             }
             // Width is set before setMessage and addButton because the bottom-docked panel follows
             // the form width, and addButton places each button from the panel's client width at
